@@ -27,6 +27,7 @@ namespace BoutCheetahLauncher
         /// </summary>
         public int process(String file)
         {
+            XmlTextReader reader = null;
             try
             {
                 if (!Functions.FileExists(file))
@@ -38,7 +39,7 @@ namespace BoutCheetahLauncher
                 // first folder element.
                 int i = -1;
 
-                XmlTextReader reader = new XmlTextReader(file);
+                reader = new XmlTextReader(file);
                 // No external resources such as DTDs are fetched while reading the list.
                 reader.XmlResolver = null;
 
@@ -161,6 +162,11 @@ namespace BoutCheetahLauncher
             }
             catch (System.Exception excpt)
             {
+                // Closes whichever pass's reader was open when the exception came.
+                if (reader != null)
+                {
+                    reader.Close();
+                }
                 ExceptionLogger.addtoexceptions(excpt);
                 return -2;
             }
