@@ -86,17 +86,17 @@ namespace BoutCheetahLauncher
                     if (reader.IsStartElement() && reader.Name.Equals("folder", StringComparison.OrdinalIgnoreCase))
                     {
                         //read folder
-                        String m = reader.GetAttribute("Path");
+                        String path = reader.GetAttribute("Path");
                         // Folder paths are compared ignoring case, so "Data" and "data" count as
                         // duplicates.
-                        if (find_folder_array(m) != -1)
+                        if (find_folder_array(path) != -1)
                         {
                             reader.Close();
                             return -3;
                         }
                         // Fills the first empty slot, so indexes follow document order and match
                         // the counts taken in the first pass.
-                        i = addfolder(m);
+                        i = addfolder(path);
                         if (i == -1)
                         {
                             reader.Close();
@@ -107,27 +107,27 @@ namespace BoutCheetahLauncher
                     {
 
                         //read file
-                        String n = reader.GetAttribute("name");
-                        String o = reader.GetAttribute("version");
-                        int x;
+                        String name = reader.GetAttribute("name");
+                        String version = reader.GetAttribute("version");
+                        int fileversion;
                         // A missing version attribute gives null, which also fails here.
-                        if (!Int32.TryParse(o, out x))
+                        if (!Int32.TryParse(version, out fileversion))
                         {
                             reader.Close();
                             return -5;
                         }
-                        // Cannot throw, because TryParse above already accepted o.
-                        int p = Int32.Parse(o);
+                        // Cannot throw, because TryParse above already accepted version.
+                        int p = Int32.Parse(version);
                         // Duplicates are checked only within the current folder and ignore case.
-                        if (find_file_array(i, n) != -1)
+                        if (find_file_array(i, name) != -1)
                         {
                             reader.Close();
                             return -6;
                         }
                        
                         // Stored even when null; a missing md5 on a file is not an error.
-                        String h = reader.GetAttribute("md5");
-                        bool l = addfile(i, n, p, h);
+                        String md5 = reader.GetAttribute("md5");
+                        bool l = addfile(i, name, p, md5);
 
                         if (!l)
                         {
@@ -137,23 +137,23 @@ namespace BoutCheetahLauncher
                     }
                     else if (reader.IsStartElement() && reader.Name.Equals("updater", StringComparison.OrdinalIgnoreCase) && reader.HasAttributes == true)
                     {
-                        String x = reader.GetAttribute("version");
-                        int n;
-                        if (!Int32.TryParse(x, out n))
+                        String version = reader.GetAttribute("version");
+                        int parsedversion;
+                        if (!Int32.TryParse(version, out parsedversion))
                         {
                             reader.Close();
                             return -8;
                         }
-                        updaterversion = Int32.Parse(x);
+                        updaterversion = Int32.Parse(version);
 
-                        String o = reader.GetAttribute("md5");
+                        String md5 = reader.GetAttribute("md5");
                         // A present but empty md5 is accepted.
-                        if (o == null)//if md5 isnt specified
+                        if (md5 == null)//if md5 isnt specified
                         {
                             reader.Close();
                             return -9;
                         }
-                        updaterhash = o;
+                        updaterhash = md5;
                     }
                 }
                 reader.Close();
