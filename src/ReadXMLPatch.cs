@@ -116,8 +116,6 @@ namespace BoutCheetahLauncher
                             reader.Close();
                             return -5;
                         }
-                        // Cannot throw, because TryParse above already accepted version.
-                        int p = Int32.Parse(version);
                         // Duplicates are checked only within the current folder and ignore case.
                         if (find_file_array(i, name) != -1)
                         {
@@ -127,9 +125,7 @@ namespace BoutCheetahLauncher
                        
                         // Stored even when null; a missing md5 on a file is not an error.
                         String md5 = reader.GetAttribute("md5");
-                        bool l = addfile(i, name, p, md5);
-
-                        if (!l)
+                        if (!addfile(i, name, fileversion, md5))
                         {
                             reader.Close();
                             return -7;
@@ -144,7 +140,7 @@ namespace BoutCheetahLauncher
                             reader.Close();
                             return -8;
                         }
-                        updaterversion = Int32.Parse(version);
+                        updaterversion = parsedversion;
 
                         String md5 = reader.GetAttribute("md5");
                         // A present but empty md5 is accepted.
